@@ -1,0 +1,8 @@
+namespace Lornetec.CompareTool.Activation
+{
+    public interface IActivationDialogService
+    {
+        void ShowActivationForm();
+        void CloseActivateForm();
+    }
+}

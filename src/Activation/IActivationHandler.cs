@@ -1,0 +1,7 @@
+namespace Lornetec.CompareTool.Activation
+{
+    public interface IActivationHandler
+    {
+        void HandleActivation();
+    }
+}

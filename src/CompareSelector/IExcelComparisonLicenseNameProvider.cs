@@ -1,0 +1,7 @@
+namespace Lornetec.CompareTool.CompareSelector
+{
+    public interface IExcelComparisonLicenseNameProvider
+    {
+        string Value { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Lornetec.CompareTool.ComparisonDisplay
+{
+    public interface IPrintPdfService
+    {
+        void Print(byte[] pdfData);
+    }
+}

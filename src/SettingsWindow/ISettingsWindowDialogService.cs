@@ -1,0 +1,7 @@
+namespace Lornetec.CompareTool.SettingsWindow
+{
+    public interface ISettingsWindowDialogService
+    {
+        void Launch();
+    }
+}

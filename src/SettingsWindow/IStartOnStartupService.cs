@@ -1,0 +1,7 @@
+namespace Lornetec.CompareTool.SettingsWindow
+{
+    public interface IStartOnStartupService
+    {
+        void CheckAndUpdateStartUpWithWindows();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Lornetec.CompareTool.TermsAndConditions
+{
+    public interface ISettingsFacade
+    {
+        bool WasTcAccepted { get; }
+    }
+}

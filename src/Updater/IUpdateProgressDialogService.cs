@@ -1,0 +1,9 @@
+using System.Windows;
+
+namespace Lornetec.CompareTool.Updater
+{
+    public interface IUpdateProgressDialogService
+    {
+        void UpdateAndRestart(Window parentWindow = null);
+    }
+}

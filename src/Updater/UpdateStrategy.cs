@@ -1,0 +1,8 @@
+namespace Lornetec.CompareTool.Updater
+{
+    public enum UpdateStrategy
+    {
+        StandardSquirrel,
+        AutoUpdate
+    }
+}
