@@ -1,0 +1,12 @@
+using Lornetec.Utilities.Core.Ioc;
+
+namespace Lornetec.PDF.PDFiumTextExtraction
+{
+    public class PdfiumTextExtractionModule : BaseIocModule
+    {
+        public override void Register()
+        {
+            _container.RegisterSingleton<TextExtractor>();
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Lornetec.Utilities.Core
+{
+    public static class DateTimeProvider
+    {
+        public static DateTime UtcNow => DateTime.UtcNow;
+    }
+}
