@@ -121,7 +121,10 @@ namespace Lornetec.CompareTool
                 registeredHotKey = TryToRegisterHotKey();
                 // Another copy that starts later signals this mutex, and the main window is then
                 // opened in this process instead.
-                applicationMutex.AnotherApplicationWasStarted += OnAnotherApplicationWasStarted;
+                if (applicationMutex != null)
+                {
+                    applicationMutex.AnotherApplicationWasStarted += OnAnotherApplicationWasStarted;
+                }
 
                 TmpDirCleaner.Run();
 
@@ -306,8 +309,8 @@ namespace Lornetec.CompareTool
         private HotKey TryToRegisterHotKey()
         {
             return new HotKey(
-                Settings.LauncherKeyModifier.Value,
-                Settings.LauncherKey.Value,
+                Settings.WindowHotKeyKey.Value,
+                Settings.WindowHotKeyModifier.Value,
                 OpenApp,
                 true);
         }

@@ -102,8 +102,8 @@ namespace Lornetec.CompareTool
             // on later starts.
             if (IsSquirrelFirstRun() == false)
             {
-                _notificationManager.ShowBalloonMessage(Strings.AboutTaskbarNotificationTitle,
-                    Strings.AboutTaskbarNotificationText, NotificationType.Info);
+                _notificationManager.ShowBalloonMessage(Localization.TrayIconTooltipMsg,
+                    Localization.AppName, NotificationType.Info);
             }
         }
 

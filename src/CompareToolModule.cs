@@ -7,7 +7,6 @@ using Lornetec.CompareTool.Updater;
 using Lornetec.Utilities.Windows;
 using Lornetec.Licensing;
 using Lornetec.CompareTool.CompareSelector;
-using Lornetec.CompareTool.Projects;
 using Lornetec.CompareRunner;
 using Lornetec.CompareRunner.PDFCompare;
 using Lornetec.CompareTool.ComparisonDisplay;
@@ -119,10 +118,9 @@ namespace Lornetec.CompareTool
             // LegacyValidator is one shared instance, so its Activated, IsTrial and
             // LicenseRemaining values set by SetActivation are visible to every consumer.
             _container.RegisterSingleton<LegacyValidator>();
-            // The IIdentityProvider registered here is the Lornetec.Licensing one.
-            // LegacyValidator's constructor instead asks for
-            // Lornetec.Utilities.Core.IIdentityProvider, and neither this alias nor the plain name
-            // refers to that type.
+            // The IIdentityProvider registered here is Lornetec.Utilities.Core.IIdentityProvider,
+            // the one LegacyValidator's constructor asks for, implemented by
+            // Lornetec.Licensing.IdentityProvider.
             _container.RegisterSingleton<IIdentityProvider, IdentityProvider>();
         }
     }

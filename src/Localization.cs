@@ -15,6 +15,7 @@ namespace Lornetec.CompareTool
         /// </summary>
         public const string ActivationBalloonContentMsg = "Click here to start a comparison";
         public const string TrayIconTooltipMsg = "Click here to start a comparison";
+        public const string TrayIconNotActivatedTooltipMsg = "ElraVan is not activated. Click here to activate it";
 
         /// <summary>
         /// APP name and title
@@ -142,6 +143,7 @@ namespace Lornetec.CompareTool
         public const string UnknownErrorMsg = "An unknown error occurred. Please try again. " +
                                               "If you are still experiencing issues, please contact " +
                                               "support@compare-desk.example for help.";
+        public const string FileDoesNotExistErrorMsg = "The file couldn't be found. Please check that it still exists.";
         public const string CantAccessTheFileErrorMsg = "The file couldn't be accessed. Please check that it is not open in another " +
                                               "application. If you are still experiencing issues, please contact " +
                                               "support@compare-desk.example for help.";

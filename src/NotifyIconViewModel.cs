@@ -51,7 +51,7 @@ namespace Lornetec.CompareTool
 			get { return _exitApplication ?? (_exitApplication = new SafeCommand(Application.Current.Shutdown)); }
 		}
 
-	    public string ToolTip => _validator.Activated ? ProductStrings.ComparisonToolIsActiveMessage : ProductStrings.ComparisonToolIsNotActiveMessage;
+	    public string ToolTip => _validator.Activated ? Localization.TrayIconTooltipMsg : Localization.TrayIconNotActivatedTooltipMsg;
 	    public bool ActivateStateVisible => !_validator.Activated;
 	    public bool CompareStateVisible => _validator.Activated;
 

@@ -57,5 +57,55 @@ namespace Lornetec.CompareTool
 		public static readonly EnumSetting<KeyModifier> WindowHotKeyModifier = Namespace.Enum<KeyModifier>("Lornetec.CompareTool.WindowHotKeyModifier", KeyModifier.Ctrl | KeyModifier.Shift);
 		public static readonly EnumSetting<Key> WindowHotKeyKey = Namespace.Enum<Key>("Lornetec.CompareTool.WindowHotKeyKey", Key.F12);
 		public static readonly BooleanSetting UsePreRelease = Namespace.Bool("Lornetec.CompareTool.UsePreRelease", true);
+
+		/// <summary>
+		/// Specifies whether WPF may render with the graphics hardware.
+		/// </summary>
+		public static readonly BooleanSetting EnableHardwareRendering = Namespace.Bool("Lornetec.CompareTool.EnableHardwareRendering", true);
+
+		/// <summary>
+		/// Specifies whether to send usage statistics; error reports follow ReportExceptionsAndUsage.
+		/// </summary>
+		public static readonly BooleanSetting CollectAppInsights = Namespace.Bool("Lornetec.CompareTool.CollectAppInsights");
+
+		/// <summary>
+		/// Specifies whether the global hotkey opens the app.
+		/// </summary>
+		public static readonly BooleanSetting IsHotkeyEnabled = Namespace.Bool("Lornetec.CompareTool.IsHotkeyEnabled", true);
+
+		/// <summary>
+		/// Specifies that the app has not yet completed a start since installation.
+		/// </summary>
+		public static readonly BooleanSetting NotInstalled = Namespace.Bool("Lornetec.CompareTool.NotInstalled", true);
+
+		/// <summary>
+		/// Specifies whether a start shows the about balloon instead of opening the main window.
+		/// </summary>
+		public static readonly BooleanSetting WantAbout = Namespace.Bool("Lornetec.CompareTool.WantAbout");
+
+		/// <summary>
+		/// Specifies the product key of the current licence, used to migrate a legacy activation.
+		/// </summary>
+		public static readonly StringSetting CurrentProductId = Namespace.String("Lornetec.CompareTool.CurrentProductId", "");
+
+		/// <summary>
+		/// Specifies the prefix reported with the log files.
+		/// </summary>
+		public static readonly StringSetting LogPrefix = Namespace.String("Lornetec.CompareTool.LogPrefix", "");
+
+		/// <summary>
+		/// Specifies a product key set by hand, tried first by background activation.
+		/// </summary>
+		public static readonly StringSetting UserKey = Namespace.String("Lornetec.CompareTool.UserKey", "");
+
+		/// <summary>
+		/// Specifies the user's name, reported with activation statistics.
+		/// </summary>
+		public static readonly StringSetting Name = Namespace.String("Lornetec.CompareTool.Name", "");
+
+		/// <summary>
+		/// Key of the app setting that holds the update feed address; empty turns updates off.
+		/// </summary>
+		public const string UpdateUrl = "UpdateUrl";
 	}
 }

@@ -1,5 +1,4 @@
 using Lornetec.ExceptionHandling;
-using Lornetec.Utilities.Settings;
 using log4net;
 using Microsoft.Win32;
 using System;
@@ -8,9 +7,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Reflection;
 using Lornetec.CompareTool.Notifications;
-using Lornetec.CompareTool.Core.Core;
 using Lornetec.Licensing;
-using Settings = Lornetec.CompareTool.Core.Settings;
 
 namespace Lornetec.CompareTool.Activation
 {
@@ -56,7 +53,7 @@ namespace Lornetec.CompareTool.Activation
             // This check runs after the attempts, so the UI may be launched a second time here.
             if (validator.Activated)
             {
-                notificationManager.ShowBalloonMessage("Trial", "You are using a trial version", NotificationType.Info);
+                notificationManager.ShowBalloonMessage("You are using a trial version", "Trial", NotificationType.Info);
                 mainUi.Launch();
             }
         }

@@ -2,8 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 
-using Xceed.Wpf.Toolkit;
-
 namespace Lornetec.CompareTool.Activation
 {
     /// <summary>

@@ -26,7 +26,7 @@ namespace Lornetec.CompareTool.Activation
 
         public EventHandler CloseWindowEventHandler;
 
-        private readonly ProductInfoProvider productInfoProvider;
+        private readonly Validator GBEl07Qyrp;
         private readonly IDialogService _dialogService;
         private readonly IDispatcherWrapper dispatcherWrapper;
         private readonly NotificationState _notificationState;
@@ -59,14 +59,12 @@ namespace Lornetec.CompareTool.Activation
 
         public ActivationWindowViewModel(
             Validator validator,
-            ProductInfoProvider productInfoProvider,
             IDialogService dialogService,
             IDispatcherWrapper dispatcherWrapper,
             NotificationState notificationState,
             INotificationManager notificationManager)
         {
             this.GBEl07Qyrp = validator;
-            this.productInfoProvider = productInfoProvider;
             _dialogService = dialogService;
             this.dispatcherWrapper = dispatcherWrapper;
             _notificationState = notificationState;
@@ -392,7 +390,7 @@ namespace Lornetec.CompareTool.Activation
         {
             get
             {
-                return productInfoProvider.ProductInfo.ObtainUrl;
+                return ProductInfoProvider.ProductInfo.ObtainUrl;
             }
         }
 
@@ -439,7 +437,7 @@ namespace Lornetec.CompareTool.Activation
                 // trialKey is written by the first task and read in its continuation. The
                 // continuation starts only after that task completes, so Activate sees the key
                 // StartTrial returned.
-                TaskUtilities.Run(() => { trialKey = GBEl07Qyrp.StartTrial(productInfoProvider.ProductInfo.ProductId, Email, Name); })
+                TaskUtilities.Run(() => { trialKey = GBEl07Qyrp.StartTrial(ProductInfoProvider.ProductInfo.ProductId, Email, Name); })
                     .ContinueWith(a => Activate(trialKey));
 
                 return;
@@ -482,7 +480,7 @@ namespace Lornetec.CompareTool.Activation
         {
             try
             {
-                if(GBEl07Qyrp.Activate(productInfoProvider.ProductInfo.ProductId, key))
+                if(GBEl07Qyrp.Activate(ProductInfoProvider.ProductInfo.ProductId, key))
                 {
                     _notificationManager.CleanupState();
                 }

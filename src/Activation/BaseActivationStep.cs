@@ -111,7 +111,7 @@ namespace Lornetec.CompareTool.Activation
 			}
 			// Stored on success and on failure alike, so later steps always find an entry under
 			// this key.
-			transitionContext.SharedContext["activationDetails"] = activationDetails;
+			transitionContext.SharedContext[ActivationDialogHelper.ActivationDetailsKey] = activationDetails;
 			return false;
 		}
 
@@ -124,7 +124,7 @@ namespace Lornetec.CompareTool.Activation
 			{
 				TrackInsightsPubSub.Instance.RefreshSystemInfo();
 				var loggingDto =
-					LoggingDtoBuilder.BuildForActivation(Settings.Settings.Name.Value, time.TotalSeconds, _licenseValid);
+					LoggingDtoBuilder.BuildForActivation(Settings.Name.Value, time.TotalSeconds, _licenseValid);
 				TrackInsightsPubSub.Instance.TrackCustomRequest(loggingDto);
 			}
 			catch (Exception ex)

@@ -314,7 +314,7 @@ namespace Lornetec.CompareTool.CompareSelector
         {
             // File.Exists returns false for a null path, so a missing document or missing file
             // sends no analytics.
-            if (!File.Exists(fDocument?.FileLocation))
+            if (!System.IO.File.Exists(fDocument?.FileLocation))
                 return;
 
             var length = new FileInfo(fDocument.FileLocation).Length;
@@ -361,7 +361,7 @@ namespace Lornetec.CompareTool.CompareSelector
                 catch (Exception e)
                 {
                     ExceptionsPubSub.Instance.RequestHandling(e);
-                    ErrorMessage = Translations.Generic_ErrorTryAgain;
+                    ErrorMessage = Localization.UnknownErrorMsg;
                     fConversionFailureEvent.Set();
                     return;
                 }
@@ -401,7 +401,7 @@ namespace Lornetec.CompareTool.CompareSelector
                             // A cancelled run throws here and is swallowed by the outer catch, so
                             // it never overwrites the state of the newer run.
                             token.ThrowIfCancellationRequested();
-                            ErrorMessage = Translations.FileDoesNotExist;
+                            ErrorMessage = Localization.FileDoesNotExistErrorMsg;
                             fConversionFailureEvent.Set();
                             IsConverting = false;
                             return;
@@ -413,7 +413,7 @@ namespace Lornetec.CompareTool.CompareSelector
                         lock (fSyncLock)
                         {
                             token.ThrowIfCancellationRequested();
-                            ErrorMessage = $"{Translations.Launcher_Error_FileInUse}{e.InnerException?.Message}\"";
+                            ErrorMessage = $"{Localization.CantAccessTheFileErrorMsg}\n\n\"{e.InnerException?.Message}\"";
                             fConversionFailureEvent.Set();
                             IsConverting = false;
                             return;
@@ -428,7 +428,7 @@ namespace Lornetec.CompareTool.CompareSelector
                             // No message is shown when no password was given, because the first
                             // attempt on a protected file is expected to fail this way; only a
                             // wrong entered password is reported.
-                            ErrorMessage = (password == "") ? null : Translations.WrongPassword;
+                            ErrorMessage = (password == "") ? null : Localization.PasswordErrorMsg_CompareSelector;
                             NeedsPassword = true;
                             HasCorrectPassword = false;
                             fConversionFailureEvent.Set();
@@ -470,7 +470,7 @@ namespace Lornetec.CompareTool.CompareSelector
                 {
                     // Any other failure is shown as a generic error and then rethrown so the
                     // thread wrapper can handle it.
-                    ErrorMessage = Translations.Generic_ErrorTryAgain;
+                    ErrorMessage = Localization.UnknownErrorMsg;
                     fConversionFailureEvent.Set();
                     IsConverting = false;
                     throw;

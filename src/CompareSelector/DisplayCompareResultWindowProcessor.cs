@@ -7,13 +7,10 @@ using log4net;
 using Newtonsoft.Json;
 using Lornetec.Utilities.Core;
 using Lornetec.Utilities.Core.Extensions;
-using Lornetec.Utilities.Settings;
 using Lornetec.CompareTool.ComparisonDisplay;
-using Lornetec.CompareTool.Core.Core;
 using Lornetec.CompareRunner.PDFCompare;
 using Lornetec.PDFConversion;
 using Lornetec.CompareRunner.Messages;
-using Settings = Lornetec.CompareTool.Core.Settings;
 
 namespace Lornetec.CompareTool.CompareSelector
 {

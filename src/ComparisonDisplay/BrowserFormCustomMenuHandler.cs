@@ -1,5 +1,4 @@
 using CefSharp;
-using CefSharp.Structs;
 
 namespace Lornetec.CompareTool.ComparisonDisplay
 {

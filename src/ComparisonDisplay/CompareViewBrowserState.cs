@@ -11,10 +11,19 @@ namespace Lornetec.CompareTool.ComparisonDisplay
     /// </summary>
     public class CompareViewBrowserState : ObservableObject
     {
+        public const string NeatOverrideProperty = nameof(NeatOverride);
+        public const string IgnorePairedLinesProperty = nameof(IgnorePairedLines);
+        public const string DpiZoomProperty = nameof(DpiZoom);
+        public const string UserZoomProperty = nameof(UserZoom);
+
         private bool _syncScroll;
         private bool _startTour;
         private int _togglePrinting;
         private int _toggleSaving;
+        private bool _neatOverride;
+        private bool _ignorePairedLines;
+        private int _dpiZoom;
+        private int _userZoom;
 
         private bool _rightDocRendered;
         private bool _leftDocRendered;
@@ -82,6 +91,54 @@ namespace Lornetec.CompareTool.ComparisonDisplay
                 _toggleSaving = value;
                 RaisePropertyChanged(nameof(ToggleSaving));
                 _stateChanges.OnNext(new StateChange { PropertyName = nameof(ToggleSaving), NewValue = value });
+            }
+        }
+
+        public bool NeatOverride
+        {
+            get => _neatOverride;
+            set
+            {
+                if (_neatOverride == value) return;
+                _neatOverride = value;
+                RaisePropertyChanged(nameof(NeatOverride));
+                _stateChanges.OnNext(new StateChange { PropertyName = nameof(NeatOverride), NewValue = value });
+            }
+        }
+
+        public bool IgnorePairedLines
+        {
+            get => _ignorePairedLines;
+            set
+            {
+                if (_ignorePairedLines == value) return;
+                _ignorePairedLines = value;
+                RaisePropertyChanged(nameof(IgnorePairedLines));
+                _stateChanges.OnNext(new StateChange { PropertyName = nameof(IgnorePairedLines), NewValue = value });
+            }
+        }
+
+        public int DpiZoom
+        {
+            get => _dpiZoom;
+            set
+            {
+                if (_dpiZoom == value) return;
+                _dpiZoom = value;
+                RaisePropertyChanged(nameof(DpiZoom));
+                _stateChanges.OnNext(new StateChange { PropertyName = nameof(DpiZoom), NewValue = value });
+            }
+        }
+
+        public int UserZoom
+        {
+            get => _userZoom;
+            set
+            {
+                if (_userZoom == value) return;
+                _userZoom = value;
+                RaisePropertyChanged(nameof(UserZoom));
+                _stateChanges.OnNext(new StateChange { PropertyName = nameof(UserZoom), NewValue = value });
             }
         }
 

@@ -31,6 +31,7 @@ namespace Lornetec.CompareTool.ComparisonDisplay
 		private readonly CompareViewBrowserState compareViewBrowserState;
 		private readonly ITermsAndConditionsDialogService termsAndConditionsDialogService;
 		private readonly ICefDialogService cefDialogService;
+		private readonly IUpdateProgressDialogService updateProgressDialogService;
 		private readonly ComparisonWindowContext comparisonWindowContext;
 		private readonly IDisposable stateChangesSubscription;
 		private readonly CompareWindowViewModel vm;
@@ -44,7 +45,8 @@ namespace Lornetec.CompareTool.ComparisonDisplay
 		}
 
 		public CompareWindow(CompareWindowViewModel viewModel, CompareViewBrowserState browserState,
-			ITermsAndConditionsDialogService termsAndConditionsDialogService, ICefDialogService cefDialogService, ComparisonWindowContext comparisonWindowContext)
+			ITermsAndConditionsDialogService termsAndConditionsDialogService, ICefDialogService cefDialogService, ComparisonWindowContext comparisonWindowContext,
+			IUpdateProgressDialogService updateProgressDialogService)
 		{
 			InitializeComponent();
 
@@ -52,6 +54,7 @@ namespace Lornetec.CompareTool.ComparisonDisplay
 			this.termsAndConditionsDialogService = termsAndConditionsDialogService;
 			this.cefDialogService = cefDialogService;
 			this.comparisonWindowContext = comparisonWindowContext;
+			this.updateProgressDialogService = updateProgressDialogService;
 
 			DataContext = vm = viewModel;
 
@@ -63,13 +66,13 @@ namespace Lornetec.CompareTool.ComparisonDisplay
 				{
 					case CompareViewBrowserState.NeatOverrideProperty:
 					{
-						var setNeatScript = "window.InternalBehaviors.setLineDiffAlgorithm(" + stateChange.NewValue.ToString().ToLower();
+						var setNeatScript = "window.InternalBehaviors.setLineDiffAlgorithm(" + stateChange.NewValue.ToString().ToLower() + ")";
 						browserForm.Browser.ExecuteScriptAsync(setNeatScript);
 						break;
 					}
 					case CompareViewBrowserState.IgnorePairedLinesProperty:
 					{
-						var doSideBySideScript = "window.InternalBehaviors.setIgnorePairedLines(" + stateChange.NewValue.ToString().ToLower();
+						var doSideBySideScript = "window.InternalBehaviors.setIgnorePairedLines(" + stateChange.NewValue.ToString().ToLower() + ")";
 						browserForm.Browser.ExecuteScriptAsync(doSideBySideScript);
 						break;
 					}
@@ -204,8 +207,7 @@ namespace Lornetec.CompareTool.ComparisonDisplay
 
 		private void CheckForUpdates_OnClick(object sender, RoutedEventArgs e)
 		{
-			var window = new UpdateProgressWindow();
-			window.Show();
+			updateProgressDialogService.UpdateAndRestart(this);
 		}
 
 		private void OpenCefSharpTestWindow_OnClick(object sender, RoutedEventArgs e)

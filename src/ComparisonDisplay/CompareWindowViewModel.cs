@@ -12,7 +12,6 @@ using Lornetec.CompareTool.SettingsWindow;
 using Lornetec.ExceptionHandling;
 using Lornetec.Utilities;
 using Lornetec.Utilities.Core.Extensions;
-using Lornetec.Utilities.SaveFiles;
 using Lornetec.Utilities.Windows;
 using Lornetec.WPF;
 using log4net;
@@ -67,47 +66,47 @@ namespace Lornetec.CompareTool.ComparisonDisplay
             }
         }
 
-        public String StartNewComparisonLabel => Texts.NewComparison;
+        public String StartNewComparisonLabel => Localization.StartNewComparisonLabel_CompareSelectorDisplay;
 
-        public String StartNewComparisonTooltip => Texts.NewComparisonTooltip;
+        public String StartNewComparisonTooltip => Localization.StartNewComparisonTooltip_CompareSelectorDisplay;
 
-        public String SaveLeftLabel => Texts.ExportToPdf;
+        public String SaveLeftLabel => Localization.SaveLeftLabel_CompareSelectorDisplay;
 
-        public String SaveLeftTooltip => Texts.SaveLeftTooltip;
+        public String SaveLeftTooltip => Localization.SaveLeftTooltip_CompareSelectorDisplay;
 
-        public String SaveRightLabel => Texts.ExportToPdf;
+        public String SaveRightLabel => Localization.SaveRightLabel_CompareSelectorDisplay;
 
-        public String SaveRightTooltip => Texts.SaveRightTooltip;
+        public String SaveRightTooltip => Localization.SaveRightTooltip_CompareSelectorDisplay;
 
-        public String PrintLeftLabel => Texts.PrintToPdf;
+        public String PrintLeftLabel => Localization.PrintLeftLabel_CompareSelectorDisplay;
 
-        public String PrintLeftTooltip => Texts.PrintLeftTooltip;
+        public String PrintLeftTooltip => Localization.PrintLeftTooltip_CompareSelectorDisplay;
 
-        public String PrintRightLabel => Texts.PrintToPdf;
+        public String PrintRightLabel => Localization.PrintRightLabel_CompareSelectorDisplay;
 
-        public String PrintRightTooltip => Texts.PrintRightTooltip;
+        public String PrintRightTooltip => Localization.PrintRightTooltip_CompareSelectorDisplay;
 
-        public String ExportAsTrackChangesLabel => Texts.AsTrackChanges;
+        public String ExportAsTrackChangesLabel => Localization.ExportAsTrackChangesLabel_CompareSelectorDisplay;
 
-        public String ExportAsTrackChangesTooltip => Texts.AsTrackChangesTooltip;
+        public String ExportAsTrackChangesTooltip => Localization.ExportAsTrackChangesTooltip_CompareSelectorDisplay;
 
-        public String ExportAsPdfLabel => Texts.AsPdf;
+        public String ExportAsPdfLabel => Localization.ExportAsPdfLabel_CompareSelectorDisplay;
 
-        public String ExportAsPdfTooltip => Texts.AsPdfTooltip1;
+        public String ExportAsPdfTooltip => Localization.ExportAsPdfTooltip_CompareSelectorDisplay;
 
-        public String SettingsLabel => Texts.Settings;
+        public String SettingsLabel => Localization.SettingsLabel_CompareSelectorDisplay;
 
-        public String SyncScrollLabel => Texts.SyncScroll;
+        public String SyncScrollLabel => Localization.SyncScrollLabel_CompareSelectorDisplay;
 
-        public String SyncScrollTooltip => Texts.SyncScrollTooltip;
+        public String SyncScrollTooltip => Localization.SyncScrollTooltip_CompareSelectorDisplay;
 
-        public String StartTourLabel => Texts.StartTour;
+        public String StartTourLabel => Localization.StartTourLabel_CompareSelectorDisplay;
 
-        public String StartTourTooltip => Texts.StartTourTooltip;
+        public String StartTourTooltip => Localization.StartTourTooltip_CompareSelectorDisplay;
 
-        public String UserManualLabel => Texts.UserManual;
+        public String UserManualLabel => Localization.UserManualLabel_CompareSelectorDisplay;
 
-        public String UserManualTooltip => Texts.UserManualTooltip;
+        public String UserManualTooltip => Localization.UserManualTooltip_CompareSelectorDisplay;
 
         public SafeCommand StartNewComparisonCommand { get; }
 
@@ -206,7 +205,7 @@ namespace Lornetec.CompareTool.ComparisonDisplay
         {
             var saveResult = saveSideToPdfOperation.SaveSide(side, exportedDocumentName);
             if (saveResult != null && saveResult.Value == false)
-                dialogService.Warn(Texts.ExporttoPdfFailedMessage);
+                dialogService.Warn(Localization.SaveSideErrorMsg);
         }
 
         private void StartNewComparison()
@@ -259,13 +258,13 @@ namespace Lornetec.CompareTool.ComparisonDisplay
                     // The toggle is reset to Nothing after handling, so the same value set again
                     // later is seen as a new change. Setting Nothing comes back through here and
                     // hits the early return.
-                    this.compareViewBrowserState.TogglePrinting = ToggleState.Nothing;
+                    this.compareViewBrowserState.TogglePrinting = (int)ToggleState.Nothing;
                 }
 
                 if (toggle == ToggleState.RightTrue)
                 {
                     ExportDialogForSide(RightSide);
-                    this.compareViewBrowserState.TogglePrinting = ToggleState.Nothing;
+                    this.compareViewBrowserState.TogglePrinting = (int)ToggleState.Nothing;
                 }
             }
 
@@ -281,19 +280,18 @@ namespace Lornetec.CompareTool.ComparisonDisplay
                     SaveSide(LeftSide, PdfFileName);
                     // Like printing, the reset re-arms saving. The right side is saved under the
                     // newer file's name, the left under the older file's name.
-                    compareViewBrowserState.ToggleSaving = ToggleState.Nothing;
+                    compareViewBrowserState.ToggleSaving = (int)ToggleState.Nothing;
                 }
                 else if (toggle == ToggleState.RightTrue)
                 {
                     SaveSide(RightSide, RightFileName);
-                    compareViewBrowserState.ToggleSaving = ToggleState.Nothing;
+                    compareViewBrowserState.ToggleSaving = (int)ToggleState.Nothing;
                 }
             }
 
-            if (stateChange.PropertyName == "ShowPage")
+            if (stateChange.PropertyName == "BothDocsRendered")
             {
-                // A page being shown is taken as both documents having rendered, so both cache
-                // keys are marked together.
+                // Both documents have rendered, so both cache keys are marked together.
                 this.renderingWatch.MarkAsRendered(context.TempFilesSet.LeftFileCacheKey, context.TempFilesSet.RightFileCacheKey);
             }
         }
@@ -317,7 +315,7 @@ namespace Lornetec.CompareTool.ComparisonDisplay
             {
                 // The suggested file name joins both base names, e.g. "a.docx" and "b.docx" give
                 // "a_vs_b".
-                comparisonResultFile = saveFileDialogService.GetPathFromDialog(Texts.AsPdf, $"{PdfFileName.GetWithoutExtension()}_vs_{RightFileName.GetWithoutExtension()}", Texts.AsPdf);
+                comparisonResultFile = saveFileDialogService.GetPathFromDialog(Localization.ExportAsPdfLabel_CompareSelectorDisplay, $"{PdfFileName.GetWithoutExtension()}_vs_{RightFileName.GetWithoutExtension()}", CompareRunner.Constants.Constants.PDF_FILE_FILTER);
             });
 
             // Once a comparison PDF has been produced, exportDestination holds its path, so later
@@ -349,17 +347,18 @@ namespace Lornetec.CompareTool.ComparisonDisplay
                                 );
                                 var resp = runnersSet.Run<ExportComparisonRequest, ExportComparisonResponse>(message);
                                 exportResult = resp.Success;
-                                // On a failed export exportDestination is left as it was, and the
-                                // return still reaches the telemetry below with a false result,
-                                // because only the try block is exited.
-                                if (!exportResult)
-                                    return;
-                                exportDestination = resp.ResultFilePath;
+                                // On a failed export exportDestination is left as it was; the
+                                // user is told and the telemetry below reports the false result.
+                                if (exportResult)
+                                    exportDestination = resp.ResultFilePath;
                             }
                             // The copy runs outside the benchmark so that the timing recorded by
                             // TrackExportToPdfStatistics covers only the export request, not the
                             // file copy.
-                            CopyExportResultFile(comparisonResultFile);
+                            if (exportResult)
+                                CopyExportResultFile(comparisonResultFile);
+                            else
+                                dispatcherWrapper.Run(() => dialogService.Error(Localization.ExportToPdfErrorMsg));
                         }
                         catch (Exception e)
                         {
@@ -369,7 +368,7 @@ namespace Lornetec.CompareTool.ComparisonDisplay
                             // through the dispatcher.
                             dispatcherWrapper.Run(() =>
                             {
-                                dialogService.Error(Texts.ExporttoPdfFailedMessage);
+                                dialogService.Error(Localization.ExportToPdfErrorMsg);
                             });
                         }
                         // Sent on every path, success, failure or exception, with exportResult
@@ -413,7 +412,7 @@ namespace Lornetec.CompareTool.ComparisonDisplay
             {
                 // The balloon action opens the folder that holds the exported file, not the file
                 // itself.
-                notificationManager.ShowBalloonMessageWithCustomAction("Export comparison to PDF", comparisonResultFile, NotificationType.Info, () => System.Diagnostics.Process.Start(Path.GetDirectoryName(comparisonResultFile)));
+                notificationManager.ShowBalloonMessageWithCustomAction(comparisonResultFile, "Export comparison to PDF", NotificationType.Info, () => System.Diagnostics.Process.Start(Path.GetDirectoryName(comparisonResultFile)));
             });
         }
 

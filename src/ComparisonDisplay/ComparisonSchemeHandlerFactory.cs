@@ -39,7 +39,7 @@ namespace Lornetec.CompareTool.ComparisonDisplay
                     rootFolder: comparisonRoot,
                     schemeName: null,
                     hostName: CefStrings.DomainName,
-                    defaultPage: CefStrings.HtmlTemplateFileName,
+                    defaultPage: CefStrings.IndexFileName,
                     fileShare: FileShare.Read)
             };
 

@@ -117,7 +117,7 @@ namespace Lornetec.CompareTool.ComparisonDisplay
 
                 // The balloon's action opens the folder containing the saved file.
                 _dispatcherWrapper.Run(() => _notificationManager.ShowBalloonMessageWithCustomAction(
-                    "Success", "Extracted PDF has been saved successfully.",
+                    "Extracted PDF has been saved successfully.", "Success",
                     NotificationType.Info, 
                     () => OpenSavedDirectory(targetPath)));
             }

@@ -13,5 +13,6 @@ namespace Lornetec.CompareTool.ComparisonDisplay
         RightFalse, // display left side only
         LeftTrue,   // display both, 100% zoom, left on top
         RightTrue,  // display both, 100% zoom, right on top
+        Nothing,    // no request pending
     }
 }

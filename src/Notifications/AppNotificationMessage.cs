@@ -13,7 +13,7 @@ namespace Lornetec.CompareTool.Notifications
             // A null, empty or whitespace-only title falls back to the shared default notification
             // title.
             if (string.IsNullOrWhiteSpace(title))
-                this.title = Labels.App_Notification_Title;
+                this.title = Localization.AppName;
             else
                 this.title = title;
         }

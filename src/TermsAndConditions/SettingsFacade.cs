@@ -4,6 +4,6 @@ namespace Lornetec.CompareTool.TermsAndConditions
 	internal class SettingsFacade : ISettingsFacade
 	{
 		/// <summary>Gets a value indicating whether the terms and conditions were accepted.</summary>
-		public bool WasTcAccepted => Settings.WasTcAccepted.Value;
+		public bool WasTcAccepted => Settings.TcHasBeenAccepted.Value;
 	}
 }

@@ -85,7 +85,7 @@ namespace Lornetec.CompareTool.TermsAndConditions
 		{
 			// Persisted before closing so that the accepted state survives even if the Closed
 			// handling fails.
-			Settings.WasTcAccepted.Value = true;
+			Settings.TcHasBeenAccepted.Value = true;
 
 			this.isAccepted = true;
 

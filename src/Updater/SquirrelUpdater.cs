@@ -6,7 +6,6 @@ using System.Net;
 using System.Reflection;
 using System.Threading.Tasks;
 using Lornetec.CompareTool.CompareSelector;
-using Lornetec.CompareTool.Updater.ErrorHandling;
 using Lornetec.CompareTool.SettingsWindow;
 using Lornetec.ExceptionHandling;
 using log4net;
@@ -152,9 +151,9 @@ namespace Lornetec.CompareTool.Updater
                 {
                     case UpdateStrategy.StandardSquirrel:
                         return await UpdateAppAsync(updateUrl, ignoreDeltaUpdates: false);
-                    case UpdateStrategy.Default:
+                    case UpdateStrategy.AutoUpdate:
                     default:
-                        // Any strategy other than StandardSquirrel, including Default, goes
+                        // Any strategy other than StandardSquirrel, including AutoUpdate, goes
                         // through the custom downloader.
                         var fileDownloader = new CustomFileDownloader(null);
                         return await UpdateAppAsync(updateUrl, ignoreDeltaUpdates: false, fileDownloader: fileDownloader);

@@ -239,7 +239,7 @@ namespace Lornetec.CompareTool.Updater
 			// If the setting is missing or does not parse, updateStrategy keeps its default (the
 			// first enum member) and the result in parsed is not checked.
 			var parsed = Enum.TryParse(
-				ConfigurationManager.AppSettings["UpdaterStrategy"],
+				ConfigurationManager.AppSettings["UpdateStrategy"],
 				out UpdateStrategy updateStrategy);
 
 			var extractedPath = await this.updater.TriggerUpdate(updateStrategy);

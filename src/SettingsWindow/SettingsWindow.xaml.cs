@@ -1,0 +1,11 @@
+namespace Lornetec.CompareTool.SettingsWindow
+{
+    /// <summary>The settings window; its DataContext is the SettingsWindowViewModel.</summary>
+    public partial class SettingsWindow
+    {
+        public SettingsWindow()
+        {
+            InitializeComponent();
+        }
+    }
+}
