@@ -62,8 +62,8 @@ namespace Lornetec.CompareTool.Updater
         /// Walks the entries from newest to oldest. If the newest build number is a multiple of 100
         /// (a release), the input is returned unchanged. Otherwise, newer entries are dropped until
         /// the first release is reached, and that release plus everything older is kept. For
-        /// example, builds 200, 201 and 300 stay as they are, while 200, 201 and 301 become 200 and
-        /// 201. If no entry is a release, the result is empty.
+        /// example, builds 200, 201 and 300 stay as they are, while 200, 201 and 301 become 200. If
+        /// no entry is a release, the result is empty.
         /// </summary>
         private byte[] FilterHotfixesFromReleases(byte[] resultBytes)
         {

@@ -23,14 +23,14 @@ namespace Lornetec.PDF.UI
         }
 
         /// <summary>
-        /// Starts at the first page of the range the print dialog chose, or at the first page.
+        /// Starts at the first page of the range the print dialog chose (at most the last page), or at the first page.
         /// </summary>
         protected override void OnBeginPrint(PrintEventArgs e)
         {
             base.OnBeginPrint(e);
             var somePages = PrinterSettings.PrintRange == PrintRange.SomePages;
-            _pageIndex = somePages ? Math.Max(PrinterSettings.FromPage, 1) - 1 : 0;
             _lastPageIndex = somePages ? Math.Min(PrinterSettings.ToPage, _document.Pages.Count) - 1 : _document.Pages.Count - 1;
+            _pageIndex = Math.Min(somePages ? Math.Max(PrinterSettings.FromPage, 1) - 1 : 0, _lastPageIndex);
         }
 
         protected override void OnPrintPage(PrintPageEventArgs e)

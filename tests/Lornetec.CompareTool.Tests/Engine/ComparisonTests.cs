@@ -32,8 +32,8 @@ namespace Lornetec.CompareTool.Tests.Engine
         public ComparisonTests()
         {
             Directory.CreateDirectory(_folder);
-            _older = WritePdf("older.pdf", "The quick brown fox", "jumps over the lazy dog");
-            _newer = WritePdf("newer.pdf", "The quick fox", "jumps over the very lazy cat");
+            _older = WritePdf(_folder, "older.pdf", "The quick brown fox", "jumps over the lazy dog");
+            _newer = WritePdf(_folder, "newer.pdf", "The quick fox", "jumps over the very lazy cat");
             _response = new CompareRequestHandler(new PdfComparer(new TextExtractor())).Handle(new CompareRequest(_older, _newer));
             _changesFile = Path.Combine(_folder, "changes.json");
             File.WriteAllText(_changesFile, JsonConvert.SerializeObject(_response.Changes, new FloatFormatJsonConverter(4)));
@@ -131,7 +131,7 @@ namespace Lornetec.CompareTool.Tests.Engine
             }
         }
 
-        private string WritePdf(string fileName, params string[] pageTexts)
+        internal static string WritePdf(string folder, string fileName, params string[] pageTexts)
         {
             using (var builder = new PdfDocumentBuilder())
             {
@@ -141,7 +141,7 @@ namespace Lornetec.CompareTool.Tests.Engine
                     builder.AddPage(PageSize.A4).AddText(text, 12, new PdfPoint(50, 700), font);
                 }
 
-                var path = Path.Combine(_folder, fileName);
+                var path = Path.Combine(folder, fileName);
                 File.WriteAllBytes(path, builder.Build());
                 return path;
             }

@@ -1,0 +1,92 @@
+using System;
+using System.IO;
+using Autofac;
+using Lornetec.AppInsights;
+using Lornetec.CompareTool.ComparisonDisplay;
+using Lornetec.CompareTool.SettingsWindow;
+using Lornetec.CompareTool.Updater;
+using Lornetec.ExceptionHandling;
+using Lornetec.Utilities.Windows;
+using Microsoft.Win32;
+using Xunit;
+
+namespace Lornetec.CompareTool.Tests.Jobs
+{
+    public class SettingsTests
+    {
+        /// <summary>
+        /// Every IUpdateProgressDialogService names a WPF Window in a virtual method, which Mono
+        /// cannot load: the window is built without one (it is used only once the user agrees to
+        /// update), and anew for each Get.
+        /// </summary>
+        internal static void WithoutUpdateDialog(ContainerBuilder builder) =>
+            builder.Register(c => new SettingsWindowViewModel(c.Resolve<IUpdater>(), c.Resolve<UpdaterState>(), null,
+                c.Resolve<IStartOnStartupService>(), c.Resolve<LogZipper>(), c.Resolve<ISaveFileDialogService>(), c.Resolve<IDialogService>()));
+
+        [Fact]
+        public void OptionsAreStoredAndReadBackByANewWindow()
+        {
+            using (var program = new ProgramContainer(WithoutUpdateDialog))
+            using (var run = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run"))
+            {
+                var before = run.GetValue("ElraVan");
+                var window = program.Get<SettingsWindowViewModel>();
+                try
+                {
+                    window.LaunchOnLogin = true;
+                    Assert.Equal(typeof(SettingsWindowViewModel).Assembly.Location, run.GetValue("ElraVan"));
+                    window.LaunchOnLogin = false;
+                    Assert.Null(run.GetValue("ElraVan"));
+                    window.IsHotkeyEnabled = false;
+                    window.SendErrorReports = true;
+                    window.SendUsageStatistics = true;
+                    window.DisableHardwareAcceleration = true;
+                    Assert.True(TelemetryClientProvider.IsActive);
+                }
+                finally
+                {
+                    TelemetryClientProvider.IsActive = false;
+                    if (before != null)
+                    {
+                        run.SetValue("ElraVan", before);
+                    }
+                }
+
+                Assert.Equal(new[] { false, false, true, true, false }, new[] { Settings.LaunchOnLogin.Value,
+                    Settings.IsHotkeyEnabled.Value, Settings.ReportExceptionsAndUsage.Value,
+                    Settings.CollectAppInsights.Value, Settings.EnableHardwareRendering.Value });
+                Assert.True(File.Exists(program.PathOf("User/Lornetec.CompareTool.json")));
+                var fresh = program.Get<SettingsWindowViewModel>();
+                Assert.Equal(new[] { false, false, true, true, true }, new[] { fresh.LaunchOnLogin,
+                    fresh.IsHotkeyEnabled, fresh.SendErrorReports, fresh.SendUsageStatistics, fresh.DisableHardwareAcceleration });
+            }
+        }
+
+        [Fact]
+        public void LogsAreZippedAndNoUpdateIsFoundWhileUpdatesAreOff()
+        {
+            using (var program = new ProgramContainer(WithoutUpdateDialog))
+            {
+                var log = Path.Combine(LogZipper.LogFolder, "Tests-" + Guid.NewGuid().ToString("N") + ".log");
+                Directory.CreateDirectory(LogZipper.LogFolder);
+                Directory.CreateDirectory(program.Folder);
+                File.WriteAllText(log, "entry");
+                program.Windows.SavePath = program.PathOf("logs.zip");
+                var window = program.Get<SettingsWindowViewModel>();
+                try
+                {
+                    window.GetErrorLogsCommand.Execute(null);
+                    window.CheckForUpdatesCommand.Execute(null);
+                }
+                finally
+                {
+                    File.Delete(log);
+                }
+
+                Assert.Contains(Path.GetFileName(log), File.ReadAllText(program.Windows.SavePath));
+                Assert.Equal(new[] { "Save Zip archive (*.zip)|*.zip" }, program.Windows.Opened);
+                Assert.Equal(new[] { "Info: " + Localization.UpdateNotNeededMsg_Settings }, program.Dialogs.Messages);
+            }
+        }
+    }
+}
