@@ -23,17 +23,12 @@ namespace Lornetec.CompareTool.Tests.Jobs
         private const string Vendor = @"SOFTWARE\Lornetec", KeyPath = @"\CompareTool";
 
         /// <summary>
-        /// The program with the product set up as App does, the legacy activation file in its temp
-        /// folder, and the given licence server (else the refusing stand-in).
+        /// The program with the given licence server (else the refusing stand-in).
         /// </summary>
         public static ProgramContainer Program(Server server = null)
         {
-            ProductInfoProvider.Setup(() => new ProductInfo { ProductId = "ElraVan.Tests" });
-            var program = server == null ? new ProgramContainer() : new ProgramContainer(builder =>
+            return server == null ? new ProgramContainer() : new ProgramContainer(builder =>
                 builder.RegisterInstance(server).As<ILicenseServerClient, IPersistentLicensePathProvider>());
-            Directory.CreateDirectory(program.Folder);
-            program.Get<LegacyActivationStore>().FilePath = program.PathOf("CompareTool.activation");
-            return program;
         }
 
         [Fact]

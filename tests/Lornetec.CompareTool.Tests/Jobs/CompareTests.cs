@@ -25,7 +25,6 @@ namespace Lornetec.CompareTool.Tests.Jobs
 
         internal static Document Pdf(ProgramContainer program, string name, params string[] pages)
         {
-            Directory.CreateDirectory(program.Folder);
             return new Document(name, ComparisonTests.WritePdf(program.Folder, name, pages));
         }
 

@@ -49,6 +49,9 @@ namespace Lornetec.CompareTool.Tests.Jobs
 
         public ProgramContainer(Action<ContainerBuilder> replace = null)
         {
+            Directory.CreateDirectory(Folder);
+            // As App's constructor does before the container is loaded.
+            ProductInfoProvider.Setup(() => new ProductInfo { ProductId = "ElraVan.Tests" });
             SettingsStore.RootFolder = Path.Combine(Folder, "User");
             SettingsStore.AllUsersFolder = Path.Combine(Folder, "AllUsers");
             IocContainer.Instance.LoadAndStart(
@@ -58,6 +61,7 @@ namespace Lornetec.CompareTool.Tests.Jobs
                 new PdfCompareModule(),
                 new ExportComparisonAsPdfModule(),
                 new ProgramModule(this, replace));
+            Get<LegacyActivationStore>().FilePath = PathOf("CompareTool.activation");
         }
 
         public T Get<T>() => IocContainer.Instance.Get<T>();
@@ -83,7 +87,12 @@ namespace Lornetec.CompareTool.Tests.Jobs
             public override void Register()
             {
                 // As in CompareToolModule, less the classes that hold a window.
-                _container.RegisterSingleton<SettingsWindowViewModel>();
+                // No class implementing IUpdateProgressDialogService loads under Mono (its method
+                // names a window), so the settings window gets none, and is built anew for each Get
+                // so that a test can read the settings back through a new one.
+                _container.Builder.Register(c => new SettingsWindowViewModel(c.Resolve<IUpdater>(), c.Resolve<UpdaterState>(), null,
+                    c.Resolve<IStartOnStartupService>(), c.Resolve<LogZipper>(), c.Resolve<ISaveFileDialogService>(),
+                    c.Resolve<IDialogService>()));
                 _container.RegisterSingleton<IUpdater, SquirrelUpdater>();
                 _container.RegisterSingleton<IStartOnStartupService, StartOnStartupService>();
                 _container.RegisterSingleton<LogZipper>();

@@ -59,7 +59,7 @@ namespace Lornetec.CompareTool.Tests.Jobs
             var sent = new Channel();
             configuration.TelemetryChannel = sent;
             VersionProvider.ReplaceCurrentLogic(() => "9.8.7");
-            using (var program = new ProgramContainer(SettingsTests.WithoutUpdateDialog))
+            using (var program = new ProgramContainer())
             {
                 var sender = program.Get<AppInsightsSender>();
                 EventHandler<LoggingEventArgs> track = (a, args) => sender.ProcessLogging(args.LoggingDto);

@@ -14,19 +14,10 @@ namespace Lornetec.CompareTool.Tests.Jobs
 {
     public class SettingsTests
     {
-        /// <summary>
-        /// Every IUpdateProgressDialogService names a WPF Window in a virtual method, which Mono
-        /// cannot load: the window is built without one (it is used only once the user agrees to
-        /// update), and anew for each Get.
-        /// </summary>
-        internal static void WithoutUpdateDialog(ContainerBuilder builder) =>
-            builder.Register(c => new SettingsWindowViewModel(c.Resolve<IUpdater>(), c.Resolve<UpdaterState>(), null,
-                c.Resolve<IStartOnStartupService>(), c.Resolve<LogZipper>(), c.Resolve<ISaveFileDialogService>(), c.Resolve<IDialogService>()));
-
         [Fact]
         public void OptionsAreStoredAndReadBackByANewWindow()
         {
-            using (var program = new ProgramContainer(WithoutUpdateDialog))
+            using (var program = new ProgramContainer())
             using (var run = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run"))
             {
                 var before = run.GetValue("ElraVan");
@@ -65,11 +56,10 @@ namespace Lornetec.CompareTool.Tests.Jobs
         [Fact]
         public void LogsAreZippedAndNoUpdateIsFoundWhileUpdatesAreOff()
         {
-            using (var program = new ProgramContainer(WithoutUpdateDialog))
+            using (var program = new ProgramContainer())
             {
                 var log = Path.Combine(LogZipper.LogFolder, "Tests-" + Guid.NewGuid().ToString("N") + ".log");
                 Directory.CreateDirectory(LogZipper.LogFolder);
-                Directory.CreateDirectory(program.Folder);
                 File.WriteAllText(log, "entry");
                 program.Windows.SavePath = program.PathOf("logs.zip");
                 var window = program.Get<SettingsWindowViewModel>();

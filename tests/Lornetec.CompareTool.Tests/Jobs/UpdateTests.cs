@@ -60,7 +60,7 @@ namespace Lornetec.CompareTool.Tests.Jobs
 
         private static void Check()
         {
-            using (var program = new ProgramContainer(SettingsTests.WithoutUpdateDialog))
+            using (var program = new ProgramContainer())
             {
                 AppDomain.CurrentDomain.SetData("Newest", program.Get<IUpdater>().CheckForUpdateAndReturnNewestAvailableVersion().Result);
                 program.Get<SettingsWindowViewModel>().CheckForUpdatesCommand.Execute(null);

@@ -75,7 +75,6 @@ namespace Lornetec.CompareTool.Tests.Jobs
             {
                 var factory = program.Get<ComparisonSchemeHandlerFactory>();
                 var file = program.PathOf("a.json");
-                Directory.CreateDirectory(program.Folder);
                 File.WriteAllText(file, "{}");
                 factory.RegisterUrl(CefStrings.GetAddress("id/a.json"), file);
                 factory.RegisterDirectory("docs", program.Folder);
