@@ -1,5 +1,6 @@
 using System.Linq;
 using Lornetec.Utilities.Core.Extensions;
+using Lornetec.Utilities.Documents;
 using Office;
 
 namespace Lornetec.CompareRunner
@@ -55,19 +56,12 @@ namespace Lornetec.CompareRunner
 
     public static class LauncherRules
     {
-        private static readonly string[][] OfficeKinds =
-        {
-            new[] { ".doc", ".docx", ".docm", ".rtf", ".odt" },
-            new[] { ".xls", ".xlsx", ".xlsm", ".ods" },
-            new[] { ".ppt", ".pptx", ".pptm", ".odp" }
-        };
-
         /// <summary>
         /// True for two Word, two Excel or two PowerPoint files.
         /// </summary>
         public static bool CanCompareWithOffice(string leftFilePath, string rightFilePath)
         {
-            return OfficeKinds.Any(kind => kind.Contains(leftFilePath.GetExtension()) && kind.Contains(rightFilePath.GetExtension()));
+            return FileExtensions.OfficeKinds.Any(kind => kind.Contains(leftFilePath.GetExtension()) && kind.Contains(rightFilePath.GetExtension()));
         }
     }
 }

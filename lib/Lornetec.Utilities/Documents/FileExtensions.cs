@@ -12,6 +12,11 @@ namespace Lornetec.Utilities.Documents
         private static readonly string[] WordExtensions = { ".doc", ".docx", ".docm", ".rtf", ".odt" };
         private static readonly string[] PowerPointExtensions = { ".ppt", ".pptx", ".pptm", ".odp" };
 
+        /// <summary>
+        /// The Word, Excel and PowerPoint extensions, one kind each.
+        /// </summary>
+        public static readonly string[][] OfficeKinds = { WordExtensions, ExcelExtensions, PowerPointExtensions };
+
         public static IEnumerable<string> SupportedExtensions { get; } =
             new[] { ".pdf" }.Concat(WordExtensions).Concat(ExcelExtensions).Concat(PowerPointExtensions).ToArray();
     }
