@@ -380,18 +380,10 @@ namespace Lornetec.CompareTool.CompareSelector
                     // the lock (fSyncLock) and not during conversion.
                     //
 
+                    CompareFile loaded;
                     try
                     {
-                        // CompareFile is assigned from the worker thread before the cancellation
-                        // check, so a cancelled run can still replace the cached PDF reference.
-                        CompareFile = PdfLoader.LoadFile(document, password);
-                        // A file hash the loader knows to need a password means this load
-                        // succeeded with a correct one.
-                        if (PdfLoader.IsKnownToNeedPassword(CompareFile.OriginalFileHash))
-                        {
-                            HasCorrectPassword = true;
-                            NeedsPassword = false;
-                        }
+                        loaded = PdfLoader.LoadFile(document, password);
                     }
                     catch (LornetecFileNotFoundException e)
                     {
@@ -453,6 +445,15 @@ namespace Lornetec.CompareTool.CompareSelector
                     {
                         // Results are only applied if this is still the latest run.
                         token.ThrowIfCancellationRequested();
+
+                        CompareFile = loaded;
+                        // A file hash the loader knows to need a password means this load
+                        // succeeded with a correct one.
+                        if (PdfLoader.IsKnownToNeedPassword(CompareFile.OriginalFileHash))
+                        {
+                            HasCorrectPassword = true;
+                            NeedsPassword = false;
+                        }
 
                         IsConverting = false;
 

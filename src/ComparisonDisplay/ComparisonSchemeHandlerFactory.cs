@@ -67,7 +67,7 @@ namespace Lornetec.CompareTool.ComparisonDisplay
         public IResourceHandler Create(IBrowser browser, IFrame frame, string schemeName, IRequest request)
         {
             // only handling registered Urls and Directories here:
-            var url = new Uri(request.Url).ToString();
+            var url = new Uri(request.Url.Split('#')[0]).ToString();
 
             var urlSegments = url.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
 
