@@ -16,6 +16,12 @@ namespace Lornetec.PDF.Compare
         private const double Margin = 1.5;
 
         /// <summary>
+        /// The boxes' own line width. PdfPig writes no width for 1, so the box would take the width
+        /// the copied page last set (often a hairline).
+        /// </summary>
+        private const double LineWidth = 1.5;
+
+        /// <summary>
         /// Adds every page of the PDF to the builder, boxing the Older boxes of the changes when
         /// olderSide is set, else their Newer boxes.
         /// </summary>
@@ -45,7 +51,7 @@ namespace Lornetec.PDF.Compare
                             page.SetStrokeColor(255, 140, 0);
                         }
 
-                        page.DrawRectangle(new PdfPoint(box.Left - Margin, box.Bottom - Margin), box.Right - box.Left + 2 * Margin, box.Top - box.Bottom + 2 * Margin, 1, false);
+                        page.DrawRectangle(new PdfPoint(box.Left - Margin, box.Bottom - Margin), box.Right - box.Left + 2 * Margin, box.Top - box.Bottom + 2 * Margin, LineWidth, false);
                     }
                 }
             }

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Text;
 using Lornetec.CompareRunner.Messages;
 using Lornetec.CompareRunner.PDFCompare;
 using Lornetec.ExportComparisonAsPdf;
@@ -8,10 +10,6 @@ using Lornetec.PDF.Compare.Models;
 using Lornetec.PDF.PDFiumTextExtraction;
 using Newtonsoft.Json;
 using UglyToad.PdfPig;
-using UglyToad.PdfPig.Content;
-using UglyToad.PdfPig.Core;
-using UglyToad.PdfPig.Fonts.Standard14Fonts;
-using UglyToad.PdfPig.Writer;
 using Xunit;
 
 namespace Lornetec.CompareTool.Tests.Engine
@@ -85,12 +83,13 @@ namespace Lornetec.CompareTool.Tests.Engine
             var left = handler.Handle(new HighlightPdfRequest(_changesFile, _older, "left")).ResultFilePath;
             var right = handler.Handle(new HighlightPdfRequest(_changesFile, _newer, "right")).ResultFilePath;
 
+            System.IO.File.Copy(left, "/tmp/left.pdf", true);
             AssertBoxed(left, _response.Changes[0].Older);
             AssertBoxed(right, _response.Changes[1].Newer);
             AssertBoxed(right, _response.Changes[2].Newer);
             using (var document = PdfDocument.Open(right))
             {
-                Assert.Empty(document.GetPage(1).Paths);
+                Assert.Single(document.GetPage(1).Paths);
                 Assert.Contains("very", document.GetPage(2).Text);
             }
 
@@ -113,7 +112,7 @@ namespace Lornetec.CompareTool.Tests.Engine
                 Assert.Contains("dog -> cat", summary);
                 Assert.Contains("brown", document.GetPage(2).Text);
                 Assert.Contains("very", document.GetPage(5).Text);
-                Assert.NotEmpty(document.GetPage(5).Paths);
+                Assert.Contains(document.GetPage(5).Paths, path => path.LineWidth >= 1);
             }
 
             File.Delete(result);
@@ -126,25 +125,44 @@ namespace Lornetec.CompareTool.Tests.Engine
                 Assert.Contains(document.GetPage(box.Page).Paths, path =>
                 {
                     var outline = path.GetBoundingRectangle().Value;
-                    return outline.Left < box.Left && outline.Right > box.Right && outline.Bottom < box.Bottom && outline.Top > box.Top;
+                    return outline.Left < box.Left && outline.Right > box.Right && outline.Bottom < box.Bottom && outline.Top > box.Top
+                        && path.LineWidth >= 1;
                 });
             }
         }
 
+        /// <summary>
+        /// Writes a PDF with one line of Helvetica text a page. Each page first draws a hairline rule and
+        /// leaves its width (0.1) in force, as LibreOffice's pages do, which PdfPig's builder cannot write.
+        /// </summary>
         internal static string WritePdf(string folder, string fileName, params string[] pageTexts)
         {
-            using (var builder = new PdfDocumentBuilder())
+            var objects = new List<string> { "<< /Type /Catalog /Pages 2 0 R >>", null, "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica >>" };
+            var pages = new List<string>();
+            foreach (var text in pageTexts)
             {
-                var font = builder.AddStandard14Font(Standard14Font.Helvetica);
-                foreach (var text in pageTexts)
-                {
-                    builder.AddPage(PageSize.A4).AddText(text, 12, new PdfPoint(50, 700), font);
-                }
-
-                var path = Path.Combine(folder, fileName);
-                File.WriteAllBytes(path, builder.Build());
-                return path;
+                var content = $"0.1 w 50 690 m 545 690 l S BT /F1 12 Tf 50 700 Td ({text}) Tj ET";
+                objects.Add($"<< /Length {content.Length} >>\nstream\n{content}\nendstream");
+                objects.Add($"<< /Type /Page /Parent 2 0 R /MediaBox [0 0 595 842] /Resources << /Font << /F1 3 0 R >> >> /Contents {objects.Count} 0 R >>");
+                pages.Add($"{objects.Count} 0 R");
             }
+
+            objects[1] = $"<< /Type /Pages /Kids [{string.Join(" ", pages)}] /Count {pages.Count} >>";
+            var pdf = new StringBuilder("%PDF-1.4\n");
+            var offsets = new List<int>();
+            for (var number = 1; number <= objects.Count; number++)
+            {
+                offsets.Add(pdf.Length);
+                pdf.Append($"{number} 0 obj\n{objects[number - 1]}\nendobj\n");
+            }
+
+            var xref = pdf.Length;
+            pdf.Append($"xref\n0 {objects.Count + 1}\n0000000000 65535 f \n");
+            offsets.ForEach(offset => pdf.Append($"{offset:D10} 00000 n \n"));
+            pdf.Append($"trailer\n<< /Size {objects.Count + 1} /Root 1 0 R >>\nstartxref\n{xref}\n%%EOF\n");
+            var path = Path.Combine(folder, fileName);
+            File.WriteAllText(path, pdf.ToString(), Encoding.ASCII);
+            return path;
         }
     }
 }

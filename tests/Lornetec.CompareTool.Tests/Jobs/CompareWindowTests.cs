@@ -54,8 +54,8 @@ namespace Lornetec.CompareTool.Tests.Jobs
                 using (var saved = PdfDocument.Open(program.Windows.SavePath))
                 {
                     Assert.Contains("brown", saved.GetPage(1).Text);
-                    Assert.NotEmpty(saved.GetPage(1).Paths);
-                    Assert.Empty(saved.GetPage(2).Paths);
+                    Assert.Equal(2, saved.GetPage(1).Paths.Count);
+                    Assert.Single(saved.GetPage(2).Paths);
                 }
 
                 Assert.Equal(new[] { "Success: Extracted PDF has been saved successfully." }, program.Notifications.Balloons);

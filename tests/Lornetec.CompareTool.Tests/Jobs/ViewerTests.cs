@@ -59,6 +59,7 @@ namespace Lornetec.CompareTool.Tests.Jobs
                     Path.Combine(shared, "compare.css"), Path.Combine(shared, "compare.js"),
                     context.OlderComparisonFilePath, context.NewerComparisonFilePath, files.ScrollmapTmpFile, files.ChangelistTmpFile
                 }, asked);
+                Assert.Equal(context.NewerComparisonFilePath, Serve(program, files.TempLocationId + CefStrings.NewerFileName + "#page=2").FilePath);
                 Assert.Contains("\"red\"", File.ReadAllText(files.ChangelistTmpFile));
                 Assert.NotEqual("[]", File.ReadAllText(files.ScrollmapTmpFile));
                 Assert.StartsWith("var data = {", script);
