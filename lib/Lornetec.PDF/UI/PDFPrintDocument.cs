@@ -6,7 +6,8 @@ using Lornetec.PDF.PDFium;
 namespace Lornetec.PDF.UI
 {
     /// <summary>
-    /// Prints a PDF's pages by drawing each word's text at its place, scaled to the printer's page.
+    /// Prints a PDF's pages by drawing each word's text and each stroked box in its colour at its place,
+    /// scaled to the printer's page.
     /// </summary>
     public class PDFPrintDocument : PrintDocument
     {
@@ -47,6 +48,16 @@ namespace Lornetec.PDF.UI
                 using (var font = new Font(FontFamily.GenericSansSerif, fontSize, GraphicsUnit.Point))
                 {
                     e.Graphics.DrawString(word.Text, font, Brushes.Black, (float)(box.Left * scale), (float)((page.Height - box.Top) * scale));
+                }
+            }
+
+            foreach (var path in page.Paths)
+            {
+                var box = path.Box;
+                using (var pen = new Pen(path.Color, (float)(path.LineWidth * scale)))
+                {
+                    e.Graphics.DrawRectangle(pen, (float)(box.Left * scale), (float)((page.Height - box.Top) * scale),
+                        (float)((box.Right - box.Left) * scale), (float)((box.Top - box.Bottom) * scale));
                 }
             }
 

@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Printing;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using Autofac;
@@ -84,14 +85,13 @@ namespace Lornetec.CompareTool.Tests.Jobs
         }
 
         /// <summary>
-        /// The pages printed, as PrintDocument.Print prints them: Print refuses without an installed
-        /// printer, which Mono here lacks, so its protected steps are called by reflection.
+        /// The pages printed onto the bitmap, as PrintDocument.Print prints them: Print refuses without an
+        /// installed printer, which Mono here lacks, so its protected steps are called by reflection.
         /// </summary>
-        private static int Print(PrintDocument document)
+        private static int Print(PrintDocument document, Bitmap bitmap)
         {
             Func<string, MethodInfo> step = name => typeof(PrintDocument).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance);
             step("OnBeginPrint").Invoke(document, new object[] { new PrintEventArgs() });
-            using (var bitmap = new Bitmap(850, 1100))
             using (var graphics = Graphics.FromImage(bitmap))
             {
                 var pages = 0;
@@ -115,12 +115,17 @@ namespace Lornetec.CompareTool.Tests.Jobs
                 var highlighted = Open(program).Resolve<SaveSideToPdfOperation>().RunHighlightForSide("right");
                 using (var pdf = PDFiumDocument.Load(File.ReadAllBytes(highlighted.ResultFilePath), null))
                 using (var document = new PDFPrintDocument(pdf))
+                using (var bitmap = new Bitmap(850, 1100))
                 {
-                    Assert.Equal(2, Print(document));
+                    Assert.Equal(2, Print(document, bitmap));
                     document.PrinterSettings.PrintRange = PrintRange.SomePages;
                     document.PrinterSettings.FromPage = 2;
                     document.PrinterSettings.ToPage = 5;
-                    Assert.Equal(1, Print(document));
+                    Assert.Equal(1, Print(document, bitmap));
+
+                    // The changed word's orange box.
+                    var changed = Color.FromArgb(255, 140, 0).ToArgb();
+                    Assert.Contains(Enumerable.Range(0, 1100 * 850), pixel => bitmap.GetPixel(pixel % 850, pixel / 850).ToArgb() == changed);
                 }
             }
         }
