@@ -23,14 +23,7 @@ namespace Lornetec.PDF.PDFium
             _document = document;
             Pages = document.GetPages()
                 .Select(page => new PDFiumPage(page.Width, page.Height, page.GetWords()
-                    .Select(word => new PDFiumWord(word.Text, new PdfBox
-                    {
-                        Page = page.Number,
-                        Left = word.BoundingBox.Left,
-                        Bottom = word.BoundingBox.Bottom,
-                        Right = word.BoundingBox.Right,
-                        Top = word.BoundingBox.Top
-                    }))
+                    .Select(word => new PDFiumWord(word.Text, ToBox(page.Number, word.BoundingBox)))
                     .ToList(), page.Paths
                     .Where(path => path.IsStroked)
                     .Select(path => new PDFiumPath(ToBox(page.Number, path.GetBoundingRectangle().Value), ToColor(path.StrokeColor), path.LineWidth))
