@@ -76,11 +76,11 @@ namespace Lornetec.CompareTool
         public void Unregister()
         {
             HotKey hotKey;
-            // The entry stays in the dictionary after unregistering, so a later Register with the
-            // same Id throws.
-            if (_dictHotKeyToCalBackProc.TryGetValue(Id, out hotKey))
+            // The entry leaves the dictionary, so the same combination can be registered again.
+            if (_dictHotKeyToCalBackProc != null && _dictHotKeyToCalBackProc.TryGetValue(Id, out hotKey))
             {
                 UnregisterHotKey(IntPtr.Zero, Id);
+                _dictHotKeyToCalBackProc.Remove(Id);
             }
         }
 

@@ -50,8 +50,9 @@ namespace Lornetec.CompareTool
 			else if (!_validator.Activated)
 			{
 				_activationDialogService.ShowActivationForm();
-				// The handler is added each time the activation form is shown while inactive, and
-				// is removed only once activation succeeds.
+				// The handler is added once however often the activation form is shown while
+				// inactive, and is removed once activation succeeds.
+				_validator.ActivateChanged -= ValidatorOnActivateChanged;
 				_validator.ActivateChanged += ValidatorOnActivateChanged;
 			}
 			else

@@ -151,7 +151,7 @@ namespace Lornetec.CompareTool
                 const string subKeySuffix = @"\";
                 const string subKeySuffixV3 = @"\";
 
-                var key = Registry.LocalMachine.OpenSubKey(subKeyV1 + dotNetVersion.Value + subKeySuffix)
+                using var key = Registry.LocalMachine.OpenSubKey(subKeyV1 + dotNetVersion.Value + subKeySuffix)
                           ?? Registry.LocalMachine.OpenSubKey(subKeyV2 + dotNetVersion.Value + subKeySuffix)
                           ?? Registry.LocalMachine.OpenSubKey(subKeyV3 + dotNetVersion.Value + subKeySuffixV3);
                 bool suportDotNetFramework462 = key != null;
@@ -174,7 +174,7 @@ namespace Lornetec.CompareTool
                         string path = @"C:\Windows\Microsoft.NET\Framework64\v4.0.30319\clr.dll";
                         if (File.Exists(path))
                         {
-                            var version = new Version(FileVersionInfo.GetVersionInfo(path).FileVersion);
+                            var version = new Version(FileVersionInfo.GetVersionInfo(path).FileVersion.Split(' ')[0]);
 
                             return string.Format(".NET Framework {0}", version) + " (" + regKey;
                         }

@@ -215,9 +215,8 @@ namespace Lornetec.CompareTool.CompareSelector
             {
                 try
                 {
-                    // Document may be null here, in which case the exception is routed to the
-                    // handler and no icon is shown.
-                    return Document.LargeIcon();
+                    // With no document no icon is shown.
+                    return Document?.LargeIcon();
                 }
                 catch (Exception e)
                 {
@@ -306,6 +305,8 @@ namespace Lornetec.CompareTool.CompareSelector
             if (CompareFile != null)
                 PdfCache.MarkAsNoLongerInUse(CompareFile.TempPdfFile.FilePath, "Stopped using CompareFile: " + SideName);
 
+            // A conversion still running then leaves this view model's state alone.
+            fCancelPdfConversion.Cancel();
             fCancelPdfConversion.Dispose();
             fConversionFailureEvent.Dispose();
         }
@@ -469,11 +470,17 @@ namespace Lornetec.CompareTool.CompareSelector
                 catch(OperationCanceledException) { }
                 catch
                 {
-                    // Any other failure is shown as a generic error and then rethrown so the
-                    // thread wrapper can handle it.
-                    ErrorMessage = Localization.UnknownErrorMsg;
-                    fConversionFailureEvent.Set();
-                    IsConverting = false;
+                    // Any other failure is shown as a generic error, unless a newer run has taken
+                    // over, and then rethrown so the thread wrapper can handle it.
+                    lock (fSyncLock)
+                    {
+                        if (!token.IsCancellationRequested)
+                        {
+                            ErrorMessage = Localization.UnknownErrorMsg;
+                            fConversionFailureEvent.Set();
+                            IsConverting = false;
+                        }
+                    }
                     throw;
                 }
             });

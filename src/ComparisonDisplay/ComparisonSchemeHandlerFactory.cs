@@ -69,21 +69,22 @@ namespace Lornetec.CompareTool.ComparisonDisplay
             // only handling registered Urls and Directories here:
             var url = new Uri(request.Url.Split('#')[0]).ToString();
 
-            var urlSegments = url.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
+            // The query is no part of a file's name.
+            var urlSegments = url.Split('?')[0].Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
 
-            // Assumes at least three segments; a URL with no path segment throws
-            // IndexOutOfRangeException here.
-            var host = urlSegments[2];
+            // A URL with no path segment has no directory name and goes on to the lookups below.
+            var host = urlSegments.Length > 2 ? urlSegments[2] : string.Empty;
             if (_nameToDirMap.ContainsKey(host))
             {
                 var files = new string[urlSegments.Length - 3];
                 Array.Copy(urlSegments, 3, files, 0, urlSegments.Length - 3);
 
                 // Segments are rejoined with backslashes to form a Windows path under the
-                // registered directory.
-                var test = Path.Combine(_nameToDirMap[host], string.Join(@"\", files));
+                // registered directory; a path that leads out of it is not served.
+                var dir = Path.GetFullPath(_nameToDirMap[host]).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+                var test = Path.GetFullPath(Path.Combine(_nameToDirMap[host], string.Join(@"\", files)));
 
-                if (!File.Exists(test))
+                if (!test.StartsWith(dir, StringComparison.OrdinalIgnoreCase) || !File.Exists(test))
                 {
                     LOG.Warn($"Could not find file {request.Url}, expected it at {test}");
                     // Returning null leaves the request unhandled by this factory.

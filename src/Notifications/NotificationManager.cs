@@ -87,6 +87,9 @@ namespace Lornetec.CompareTool.Notifications
             if (!IsMessageValid(m)) return;
             var icon1 = GetBalloonIcon(m);
 
+            // A new balloon replaces one still shown, so that one's handlers go first.
+            RemoveIconClosedEvent();
+
             // Both handlers end in RemoveIconClosedEvent, so whichever of Closed or Clicked fires
             // first detaches the stored pair. The click action therefore runs only if the balloon
             // is clicked before it closes.

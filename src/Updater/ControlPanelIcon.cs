@@ -22,7 +22,7 @@ namespace Lornetec.CompareTool.Updater
         public static void Setup()
         {
             var regPathKey = @"Software\Microsoft\Windows\CurrentVersion\Uninstall\ElraVan";
-            var subKey = Registry.CurrentUser.OpenSubKey(regPathKey, writable: true);
+            using var subKey = Registry.CurrentUser.OpenSubKey(regPathKey, writable: true);
 
             if (subKey != null)
             {

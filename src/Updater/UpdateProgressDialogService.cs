@@ -53,9 +53,10 @@ namespace Lornetec.CompareTool.Updater
         {
             if (this.progressWindow != null)
             {
-                // Unsubscribes so the closed window no longer references this service; clearing
-                // the field lets a later call open a new window.
+                // Unsubscribes so the closed window no longer references this service, and its
+                // view model from the updater; clearing the field lets a later call open a new window.
                 this.progressWindow.Closed -= ProgressWindowClosed;
+                (this.progressWindow.DataContext as IDisposable)?.Dispose();
             }
 
             this.progressWindow = null;

@@ -62,8 +62,8 @@ namespace Lornetec.CompareTool.Updater
 			// ProgressBarValue always returns the maximum, so the setter returns early here and
 			// the bar is shown full from the start.
 			this.Progress = this.ProgressBarMaximum;
-			// Raised through the base class, while the property setters below raise this class's
-			// own PropertyChanged event.
+			// Raised through the base class, which the setters below also raise besides this
+			// class's own PropertyChanged event.
 			this.RaisePropertyChanged(nameof(this.ProgressBarMaximum));
 			this.RaisePropertyChanged(nameof(this.ProgressBarValue));
 		}
@@ -196,6 +196,7 @@ namespace Lornetec.CompareTool.Updater
 			try
 			{
 				this.PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+				this.RaisePropertyChanged(propertyName);
 			}
 			catch (Exception ex)
 			{
@@ -236,25 +237,39 @@ namespace Lornetec.CompareTool.Updater
 		{
 			Logger.Info("SeQ: UpdateInit()");
 
-			// If the setting is missing or does not parse, updateStrategy keeps its default (the
-			// first enum member) and the result in parsed is not checked.
-			var parsed = Enum.TryParse(
-				ConfigurationManager.AppSettings["UpdateStrategy"],
-				out UpdateStrategy updateStrategy);
+			// The caller shows the window only once this returns; yielding first lets it be shown
+			// before anything below can close it.
+			await Task.Yield();
+			try
+			{
+				// If the setting is missing or does not parse, updateStrategy keeps its default (the
+				// first enum member) and the result in parsed is not checked.
+				var parsed = Enum.TryParse(
+					ConfigurationManager.AppSettings["UpdateStrategy"],
+					out UpdateStrategy updateStrategy);
 
-			var extractedPath = await this.updater.TriggerUpdate(updateStrategy);
-			if (!string.IsNullOrWhiteSpace(extractedPath)
-				&& Directory.Exists(extractedPath))
-			{
-				Logger.Info($@"Restarting application in {extractedPath}...");
-				// The new executable must have the same file name as the current AppDomain, for
-				// example "<extracted>\App.exe".
-				var newAppExePath = Path.Combine(extractedPath, AppDomain.CurrentDomain.FriendlyName);
-				this.updater.RestartApp(newAppExePath);
+				var extractedPath = await this.updater.TriggerUpdate(updateStrategy);
+				if (!string.IsNullOrWhiteSpace(extractedPath)
+					&& Directory.Exists(extractedPath))
+				{
+					Logger.Info($@"Restarting application in {extractedPath}...");
+					// The new executable must have the same file name as the current AppDomain, for
+					// example "<extracted>\App.exe".
+					var newAppExePath = Path.Combine(extractedPath, AppDomain.CurrentDomain.FriendlyName);
+					this.updater.RestartApp(newAppExePath);
+				}
+				else
+				{
+					Logger.Info(@"Restart App wasn't called because of false path");
+					// Nothing was updated, so nothing else closes the window.
+					this.CloseWindowSafely();
+				}
 			}
-			else
+			catch (Exception ex)
 			{
-				Logger.Info(@"Restart App wasn't called because of false path");
+				// Nobody awaits this task: a failure is reported here and closes the window.
+				ExceptionsPubSub.Instance.RequestHandling(ex);
+				this.ReceivedUpdateFailed(this, EventArgs.Empty);
 			}
 		}
 
@@ -319,7 +334,7 @@ namespace Lornetec.CompareTool.Updater
 
 				// Opened writable; the result is null if the Run key does not exist, in which case
 				// every branch below writes nothing.
-				RegistryKey registryKey = Registry.CurrentUser.OpenSubKey(startupSubKey, true);
+				using RegistryKey registryKey = Registry.CurrentUser.OpenSubKey(startupSubKey, true);
 
 				if (string.IsNullOrWhiteSpace(exePath))
 				{
@@ -407,7 +422,7 @@ namespace Lornetec.CompareTool.Updater
 					subkey = subKey32;
 				}
 
-				var mySubkey = Registry.CurrentUser.OpenSubKey(subkey, true);
+				using var mySubkey = Registry.CurrentUser.OpenSubKey(subkey, true);
 
 				var value = mySubkey?.GetValue(@"InstallDirectory");
 				if (value != null)

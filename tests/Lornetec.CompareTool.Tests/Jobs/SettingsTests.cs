@@ -17,17 +17,24 @@ namespace Lornetec.CompareTool.Tests.Jobs
         [Fact]
         public void OptionsAreStoredAndReadBackByANewWindow()
         {
+            const string runKey = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Run";
             using (var program = new ProgramContainer())
-            using (var run = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run"))
+            using (var run = Registry.CurrentUser.CreateSubKey(runKey))
             {
                 var before = run.GetValue("ElraVan");
                 var window = program.Get<SettingsWindowViewModel>();
+                // Read through a new key each time: Mono's registry shows a key opened earlier no
+                // change that another, since closed, key made.
+                Func<object> stored = () =>
+                {
+                    using (var key = Registry.CurrentUser.OpenSubKey(runKey)) return key.GetValue("ElraVan");
+                };
                 try
                 {
                     window.LaunchOnLogin = true;
-                    Assert.Equal(typeof(SettingsWindowViewModel).Assembly.Location, run.GetValue("ElraVan"));
+                    Assert.Equal(typeof(SettingsWindowViewModel).Assembly.Location, stored());
                     window.LaunchOnLogin = false;
-                    Assert.Null(run.GetValue("ElraVan"));
+                    Assert.Null(stored());
                     window.IsHotkeyEnabled = false;
                     window.SendErrorReports = true;
                     window.SendUsageStatistics = true;
@@ -39,7 +46,7 @@ namespace Lornetec.CompareTool.Tests.Jobs
                     TelemetryClientProvider.IsActive = false;
                     if (before != null)
                     {
-                        run.SetValue("ElraVan", before);
+                        using (var key = Registry.CurrentUser.CreateSubKey(runKey)) key.SetValue("ElraVan", before);
                     }
                 }
 

@@ -52,12 +52,19 @@ namespace Lornetec.CompareTool.Tests.Jobs
                 launcher.Launch();
                 Settings.TcHasBeenAccepted.Value = true;
                 program.Windows.AcceptTerms();
-                Assert.Equal(new[] { "Terms", "Activation" }, program.Windows.Opened);
+                launcher.Launch();
+                Assert.Equal(new[] { "Terms", "Activation", "Activation" }, program.Windows.Opened);
 
                 await program.Get<Validator>().Activate(Key, false);
                 launcher.Launch();
-                Assert.Equal(new[] { "Terms", "Activation", "Selector", "Selector" }, program.Windows.Opened);
+                Assert.Equal(new[] { "Terms", "Activation", "Activation", "Selector", "Selector" }, program.Windows.Opened);
             }
+        }
+
+        [Fact]
+        public void HotKeyNeverRegisteredIsDisposedQuietly()
+        {
+            new HotKey(System.Windows.Input.Key.F12, KeyModifier.Ctrl | KeyModifier.Shift, null, false).Dispose();
         }
 
         [Fact]

@@ -1,8 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Lornetec.CompareTool.SettingsWindow;
 using Lornetec.CompareTool.Updater;
+using Lornetec.ExceptionHandling;
 using NuGet;
 using Squirrel;
 using Xunit;
@@ -54,6 +57,47 @@ namespace Lornetec.CompareTool.Tests.Jobs
             var filtered = new CustomFileDownloader().DownloadUrl(releases).Result;
 
             Assert.Equal(kept, string.Join(" ", ReleaseEntry.ParseReleaseFile(filtered.BytesToString()).Select(r => r.Version)));
+        }
+
+        [Fact]
+        public async Task ProgressWindowClosesWhenTheUpdateFailsOrFindsNothing()
+        {
+            using (var program = new ProgramContainer())
+            {
+                var errors = new List<Exception>();
+                EventHandler<ExceptionEventArgs> error = (sender, args) => errors.Add(args.Exception);
+                ExceptionsPubSub.Instance.HandlingRequested += error;
+                try
+                {
+                    foreach (var updater in new[] { new FailingUpdater(), program.Get<IUpdater>() })
+                    {
+                        var viewModel = new UpdateProgressWindowViewModel(updater);
+                        var closed = 0;
+                        viewModel.CloseWindowEventHandler += (sender, args) => closed++;
+                        await viewModel.UpdateInit();
+                        Assert.Equal(1, closed);
+                    }
+                }
+                finally
+                {
+                    ExceptionsPubSub.Instance.HandlingRequested -= error;
+                }
+                Assert.IsType<IOException>(Assert.Single(errors));
+            }
+        }
+
+        /// <summary>Finds an update, then cannot start the updated program.</summary>
+        private sealed class FailingUpdater : IUpdater
+        {
+            public event EventHandler<string> UpdateCompleted;
+            public event EventHandler UpdateFailed;
+            public event EventHandler<UpdateProgressEventArgs> UpdateProgressChanged;
+            public Task<string> CheckForUpdateAndReturnNewestAvailableVersion() => Task.FromResult<string>(null);
+            public Task<string> TriggerUpdate(UpdateStrategy strategy) => Task.FromResult(Path.GetTempPath());
+            public bool IsUpdatePossible() => true;
+            public void SetCurrentVersion() { }
+            public string GetApplicationStartWithWindowsPath() => null;
+            public void RestartApp(string newExePath) => throw new IOException(newExePath);
         }
 
         private static string Entry(string version) => new string('0', 40) + " ElraVan-" + version + "-full.nupkg 1";

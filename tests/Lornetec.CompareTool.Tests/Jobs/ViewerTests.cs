@@ -49,6 +49,7 @@ namespace Lornetec.CompareTool.Tests.Jobs
                 var context = program.Comparisons[0].Context;
                 var page = Serve(program, CefStrings.ComparisonAddress).FilePath;
                 Assert.Equal(Path.Combine(CefStrings.LocalFilesRoot, "index.html"), page);
+                Assert.Equal(page, Serve(program, CefStrings.GetAddress("")).FilePath);
 
                 var asked = Regex.Matches(File.ReadAllText(page), "(?:src|href)=\"([^\"]+)\"").Cast<Match>()
                     .Concat(Regex.Matches(script, "\"\\w+File\": \"([^\"]+)\"").Cast<Match>())
